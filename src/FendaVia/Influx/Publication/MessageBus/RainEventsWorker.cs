@@ -37,7 +37,8 @@ public class RainEventsWorker : WorkerBase
     // dequeued is returned exactly once.
     while (queue.TryDequeue(out var rainEvt))
     {
-      var hierarchyNodeId = rainEvt.EntityId;
+      var entity = Context.EntityStore.Entities.FirstOrDefault(e => e.Id == rainEvt.EntityId);
+      var hierarchyNodeId = entity is null ? null : Context.HieararchyServiceLookup.GetAttachedNode(entity)?.Id;
       
       yield return new Fendarex.Public.Bus.Events.v1.RainEvent()
       {
