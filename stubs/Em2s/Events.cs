@@ -11,6 +11,20 @@ namespace FendaVia.Influx.Events
     Blockage
   }
 
+  public enum EventCategory
+  {
+    Hydraulic,
+    Process,
+    Maintenance
+  }
+
+  public enum EventSeverity
+  {
+    Low,
+    Medium,
+    High
+  }
+
   public class EventStatus
   {
     public static readonly EventStatus New = new("New");
@@ -28,7 +42,7 @@ namespace FendaVia.Influx.Events
   {
     public StandardEventType? StandardEventType { get; init; }
     public EventType EventType { get; init; }
-    public string Category { get; init; }
+    public EventCategory Category { get; init; }
     public string Name { get; init; }
     public string QuantificationUnit { get; init; }
   }
@@ -43,7 +57,7 @@ namespace FendaVia.Influx.Events
     public long Id { get; init; }
     public EventDefinition Definition { get; init; }
     public EntityBase Entity { get; init; }
-    public string Severity { get; init; }
+    public EventSeverity Severity { get; init; }
     public EventStatus Status { get; init; }
     public DateTime DetectedTime { get; init; }
     public DateTime StartTime { get; init; }

@@ -99,8 +99,8 @@ while ((line = Console.ReadLine()) is not null)
         StandardEventType? standard = Get("standard") is null or "none" ? null : Enum.Parse<StandardEventType>(a["standard"]);
         runtime.Events.Store(new Event
         {
-          Id = long.Parse(a["id"]), Entity = sites[a["site"]], Severity = Get("severity"),
-          Definition = new EventDefinition { StandardEventType = standard, EventType = type, Category = Get("category"), Name = Get("name") ?? type.Name, QuantificationUnit = Get("unit") },
+          Id = long.Parse(a["id"]), Entity = sites[a["site"]], Severity = Enum.Parse<EventSeverity>(a["severity"]),
+          Definition = new EventDefinition { StandardEventType = standard, EventType = type, Category = Enum.Parse<EventCategory>(a["category"]), Name = Get("name") ?? type.Name, QuantificationUnit = Get("unit") },
           Status = new[] { EventStatus.New, EventStatus.Confirmed, EventStatus.Rejected, EventStatus.Closed, EventStatus.Over }.FirstOrDefault(s => s.Name == a["status"]) ?? new EventStatus(a["status"]),
           DetectedTime = Time("detected").Value, StartTime = Time("start").Value, EndTime = Time("end").Value, Quantification = Number("quantification") ?? 0
         });
