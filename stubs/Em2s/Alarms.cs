@@ -69,9 +69,12 @@ public class AlarmManager : IAlarmManager
 
   public void Acknowledge(AlarmDefinition alarm, string userName, DateTime time)
   {
-    var sample = samples[alarm];
+    AlarmSample sample;
     lock (samples)
+    {
+      sample = samples[alarm];
       (sample.AcknowledgeTime, sample.AcknowledgeUserName) = (time, userName);
+    }
     foreach (var listener in listeners())
       listener.Acknowledge(sample, userName);
   }

@@ -109,8 +109,10 @@ namespace Lordetro.Em2s.Configuration.Services
   /// </summary>
   public class ConfigurationTreeService : IConfigurationTreeService
   {
+    public const string ReportsAndPublicationNodeName = "ReportsAndPublication";
+
     public IReadOnlyList<ConfigurationTreeNode> Roots { get; } =
-      [new NodeContainerNode { Name = "ReportsAndPublication", DisplayName = LocalizableString.FromResource(() => "Reports and publication") }];
+      [new NodeContainerNode { Name = ReportsAndPublicationNodeName, DisplayName = LocalizableString.FromResource(() => "Reports and publication") }];
 
     public void AddNode(ConfigurationTreeNode node, Guid parentId) => Find(Roots, parentId).Children.Add(node);
 
@@ -124,7 +126,7 @@ namespace FendaVia.Influx.Configuration
   public static class ConfigurationTreeServiceExtensions
   {
     public static NodeContainerNode GetReportsAndPublicationNode(this IConfigurationTreeService treeService) =>
-      treeService.Roots.OfType<NodeContainerNode>().First(n => n.Name == "ReportsAndPublication");
+      treeService.Roots.OfType<NodeContainerNode>().First(n => n.Name == ConfigurationTreeService.ReportsAndPublicationNodeName);
   }
 }
 
