@@ -69,6 +69,26 @@ public class RuleTests
   }
 
   [Fact]
+  public void AlarmsRaisedWhileStoppedAreDroppedAndLaterOnesPublishedAfterRestart()
+  {
+    var (stopped, restarted) = (new AlarmDefinition { Parent = site }, new AlarmDefinition { Parent = site });
+    runtime.Entities.Add(new MessageBusPublication { Provider = recorder, PublishAlarms = true });
+    runtime.Load(new PublicationMessageBusModule());
+    var service = new MessageBusBackgroundService(runtime, runtime.Tracker, runtime.Events, runtime.RainEvents,
+      runtime.GetService<IAlarmCacheService>(), runtime.GetService<IHierarchyServiceLookup>(), runtime.Events);
+
+    service.Start();
+    service.Stop();
+    runtime.Alarms.Raise(stopped, Time);
+    service.Start();
+    runtime.Alarms.Raise(restarted, Time);
+    Thread.Sleep(2500);
+    service.Stop();
+
+    Assert.IsType<Alarm>(Assert.Single(Assert.Single(recorder.Batches)));
+  }
+
+  [Fact]
   public void EventStatusesAreMappedAndOthersOrMissingEventsSkipped()
   {
     var type = new EventType { Mnemonic = "OVF" };

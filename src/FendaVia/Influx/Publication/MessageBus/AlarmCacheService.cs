@@ -18,7 +18,8 @@ namespace FendaVia.Influx.Publication.MessageBus
 		private readonly Dictionary<Guid, CacheItem> cache = new Dictionary<Guid, CacheItem>();
 
 		/// <summary>
-		/// Throws when the id is already registered, so each subscriber must register once.
+		/// Throws when the id is already registered, so each subscriber must register once until it
+		/// unregisters.
 		/// </summary>
 		public void RegisterSubscriber(Guid subscriberId)
 		{
@@ -29,6 +30,17 @@ namespace FendaVia.Influx.Publication.MessageBus
 					throw new InvalidOperationException($"Subscriber {subscriberId} already registered.");
 				}
 				this.cache.Add(subscriberId, new CacheItem());
+			}
+		}
+
+		/// <summary>
+		/// Drops the subscriber's queue, so alarms pushed after it are not kept for it.
+		/// </summary>
+		public void UnregisterSubscriber(Guid subscriberId)
+		{
+			lock (this.cache)
+			{
+				this.cache.Remove(subscriberId);
 			}
 		}
 

@@ -7,8 +7,8 @@ using System.Linq;
 namespace FendaVia.Influx.Publication.MessageBus
 {
 	/// <summary>
-	/// Registers the publication id as subscriber on load, so one worker per publication id is
-	/// allowed.
+	/// Registers the publication id as subscriber on load and unregisters it on unload, so one loaded
+	/// worker per publication id is allowed.
 	/// </summary>
 	public class AlarmsWorker : WorkerBase
 	{
@@ -23,6 +23,7 @@ namespace FendaVia.Influx.Publication.MessageBus
 
 		public override void Unload()
 		{
+			this.Context.AlarmCacheService.UnregisterSubscriber(this.Context.Publication.Id);
 		}
 
 		public override IEnumerable<BusEventBase> Process()

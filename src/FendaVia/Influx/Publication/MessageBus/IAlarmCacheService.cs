@@ -8,6 +8,7 @@ namespace FendaVia.Influx.Publication.MessageBus;
 public interface IAlarmCacheService
 {
   void RegisterSubscriber(Guid subscriberId);
+  void UnregisterSubscriber(Guid subscriberId);
   void Push(IAlarm alarm);
   IEnumerable<IAlarm> GetAlarmsAndClearQueue(Guid subscriberId);
 }

@@ -23,7 +23,7 @@ public class MessageBusBackgroundService: IMessageBusBackgroundService, IService
   private readonly IEventChangeListenerService eventChangeListenerService;
   private Task backgroundTask;
   private List<MessageBusPublicationTask> tasks = [];
-  private readonly CancellationTokenSource cancellationTokenSource = new();
+  private CancellationTokenSource cancellationTokenSource;
   /// <summary>
   /// Pause in milliseconds between processing passes; a value of 1000 gives at most one pass per
   /// second.
@@ -54,6 +54,7 @@ public class MessageBusBackgroundService: IMessageBusBackgroundService, IService
 
   public void Start()
   {
+    cancellationTokenSource = new();
     // Publications are read once here, so publications added after Start get no task until the
     // service is restarted.
     tasks = entityStore.Entities.OfType<MessageBusPublication>().Select(publication=>
