@@ -44,7 +44,7 @@ namespace FendaVia.Influx.Publication.MessageBus
 				Hierarchies.HierarchyNode hierarchyNode = null;
 				if (value.Entity is not null)
 				{
-					hierarchyNode = this.Context.HieararchyServiceLookup.GetAttachedNode(value.Entity);
+					hierarchyNode = this.Context.HierarchyServiceLookup.GetAttachedNode(value.Entity);
 				}
 
 				yield return new Alarm

@@ -45,7 +45,7 @@ namespace FendaVia.Influx.Publication.MessageBus
 
 					var entity = (Em2s.EntityBase)(object)evt.Entity;
 
-					var hierarchyNode = this.Context.HieararchyServiceLookup.GetAttachedNode(entity);
+					var hierarchyNode = this.Context.HierarchyServiceLookup.GetAttachedNode(entity);
 
 					var status = this.ConvertStatus(evt.Status);
 					// Events whose status has no bus equivalent are not published.

@@ -19,7 +19,7 @@ public class MessageBusBackgroundService: IMessageBusBackgroundService, IService
   private readonly IEventManager eventManager;
   private readonly IRainEventChangeListenerService rainEventChangeListenerService;
   private readonly IAlarmCacheService alarmCacheService;
-  private readonly IHierarchyServiceLookup hieararchyServiceLookup;
+  private readonly IHierarchyServiceLookup hierarchyServiceLookup;
   private readonly IEventChangeListenerService eventChangeListenerService;
   private Task backgroundTask;
   private List<MessageBusPublicationTask> tasks = [];
@@ -32,7 +32,7 @@ public class MessageBusBackgroundService: IMessageBusBackgroundService, IService
 
   public MessageBusBackgroundService(IEntityStore entityStore, ITimeSeriesTrackerManager timeSeriesTracker,
     IEventManager eventManager, IRainEventChangeListenerService rainEventChangeListenerService,
-    IAlarmCacheService alarmCacheService, IHierarchyServiceLookup hieararchyServiceLookup,
+    IAlarmCacheService alarmCacheService, IHierarchyServiceLookup hierarchyServiceLookup,
     IEventChangeListenerService eventChangeListenerService)
   {
     ValidationHelper.IsNotNull(entityStore);
@@ -40,7 +40,7 @@ public class MessageBusBackgroundService: IMessageBusBackgroundService, IService
     ValidationHelper.IsNotNull(eventManager);
     ValidationHelper.IsNotNull(rainEventChangeListenerService);
     ValidationHelper.IsNotNull(alarmCacheService);
-    ValidationHelper.IsNotNull(hieararchyServiceLookup);
+    ValidationHelper.IsNotNull(hierarchyServiceLookup);
     ValidationHelper.IsNotNull(eventChangeListenerService);
 
     this.entityStore = entityStore;
@@ -48,7 +48,7 @@ public class MessageBusBackgroundService: IMessageBusBackgroundService, IService
     this.eventManager = eventManager;
     this.rainEventChangeListenerService = rainEventChangeListenerService;
     this.alarmCacheService = alarmCacheService;
-    this.hieararchyServiceLookup = hieararchyServiceLookup;
+    this.hierarchyServiceLookup = hierarchyServiceLookup;
     this.eventChangeListenerService = eventChangeListenerService;
   }
 
@@ -60,7 +60,7 @@ public class MessageBusBackgroundService: IMessageBusBackgroundService, IService
     tasks = entityStore.Entities.OfType<MessageBusPublication>().Select(publication=>
       new MessageBusPublicationTask(new WorkerContext(publication, entityStore, timeSeriesTracker, eventManager,
         rainEventChangeListenerService, entityStore.GetService<Em2s.Alarms.IAlarmManager>(), alarmCacheService, 
-        hieararchyServiceLookup, eventChangeListenerService))).ToList();
+        hierarchyServiceLookup, eventChangeListenerService))).ToList();
     
     // Providers and workers are loaded before the loop starts, so the first Process call always
     // sees a connected bus and subscribed workers.

@@ -38,7 +38,7 @@ public class RainEventsWorker : WorkerBase
     while (queue.TryDequeue(out var rainEvt))
     {
       var entity = Context.EntityStore.Entities.FirstOrDefault(e => e.Id == rainEvt.EntityId);
-      var hierarchyNodeId = entity is null ? null : Context.HieararchyServiceLookup.GetAttachedNode(entity)?.Id;
+      var hierarchyNodeId = entity is null ? null : Context.HierarchyServiceLookup.GetAttachedNode(entity)?.Id;
       
       yield return new Fendarex.Public.Bus.Events.v1.RainEvent()
       {

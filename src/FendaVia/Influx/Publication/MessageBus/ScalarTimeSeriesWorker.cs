@@ -33,7 +33,7 @@ public class ScalarTimeSeriesWorker : WorkerBase
     {
       yield return new Fendarex.Public.Bus.Events.v1.DataSampleValue()
       {
-        HierarchyId = Context.HieararchyServiceLookup.GetAttachedNode(change.TimeSeries)?.Id,
+        HierarchyId = Context.HierarchyServiceLookup.GetAttachedNode(change.TimeSeries)?.Id,
         MeasureTag = change.TimeSeries.Mnemonic,
         MeasureName = change.TimeSeries.Name,
         Time = change.Time,

@@ -20,12 +20,12 @@ public class WorkerContext
   public IAlarmManager AlarmManager { get; }
   public IRainEventChangeListenerService RainEventChangeListenerService { get; }
   public IAlarmCacheService AlarmCacheService { get; }
-  public IHierarchyServiceLookup HieararchyServiceLookup { get; }
+  public IHierarchyServiceLookup HierarchyServiceLookup { get; }
   public IEventChangeListenerService EventChangeListenerService { get; }
 
   public WorkerContext(MessageBusPublication publication, IEntityStore entityStore, 
     ITimeSeriesTrackerManager timeSeriesTracker, IEventManager eventManager, IRainEventChangeListenerService rainEventChangeListenerService,
-    IAlarmManager alarmManager,  IAlarmCacheService alarmCacheService, IHierarchyServiceLookup hieararchyServiceLookup, 
+    IAlarmManager alarmManager,  IAlarmCacheService alarmCacheService, IHierarchyServiceLookup hierarchyServiceLookup, 
     IEventChangeListenerService eventChangeListenerService)
   {
     ValidationHelper.IsNotNull(publication);
@@ -35,7 +35,7 @@ public class WorkerContext
     ValidationHelper.IsNotNull(rainEventChangeListenerService);
     ValidationHelper.IsNotNull(alarmManager);
     ValidationHelper.IsNotNull(alarmCacheService);
-    ValidationHelper.IsNotNull(hieararchyServiceLookup);
+    ValidationHelper.IsNotNull(hierarchyServiceLookup);
     ValidationHelper.IsNotNull(eventChangeListenerService);
     
     Publication = publication;
@@ -45,7 +45,7 @@ public class WorkerContext
     AlarmManager = alarmManager;
     RainEventChangeListenerService = rainEventChangeListenerService;
     AlarmCacheService = alarmCacheService;
-    HieararchyServiceLookup = hieararchyServiceLookup;
+    HierarchyServiceLookup = hierarchyServiceLookup;
     EventChangeListenerService = eventChangeListenerService;
   }
 }
