@@ -43,7 +43,7 @@ namespace FendaVia.Influx.Publication.MessageBus
 					// mnemonic.
 					var tag = evt.Definition.StandardEventType.HasValue ? evt.Definition.StandardEventType.ToString() : evt.Definition.EventType.Mnemonic;
 
-					var entity = (Em2s.EntityBase)(object)evt.Entity;
+					var entity = evt.Entity;
 
 					var hierarchyNode = this.Context.HierarchyServiceLookup.GetAttachedNode(entity);
 

@@ -23,7 +23,7 @@ namespace FendaVia.Influx.Publication.MessageBus
 		{
 			ValidationHelper.IsNotNull(entity, nameof(entity));
 
-			var root = this.FindFirstNode((EntityBase)(object)entity.GetRoot());
+			var root = this.FindFirstNode(entity.GetRoot());
 			if (root is not null)
 			{
 				var firstPath = root.GetAncestors();

@@ -19,10 +19,10 @@ public class PublicationMessageBusModule: InfluxModule
   {
     base.Setup(setup);
 	      
-    ((IEntityStoreServiceRegistration) setup).RegisterEntityStoreService<Em2s.Alarms.IAlarmListener, AlarmListener>();
-    ((IEntityStoreServiceRegistration) setup).RegisterEntityStoreService<IMessageBusBackgroundService, MessageBusBackgroundService>();
-    ((IEntityStoreServiceRegistration) setup).RegisterEntityStoreService<IHierarchyServiceLookup, HierarchyServiceLookup>();
-    ((IEntityStoreServiceRegistration) setup).RegisterEntityStoreService<IAlarmCacheService, AlarmCacheService>();
+    setup.RegisterEntityStoreService<Em2s.Alarms.IAlarmListener, AlarmListener>();
+    setup.RegisterEntityStoreService<IMessageBusBackgroundService, MessageBusBackgroundService>();
+    setup.RegisterEntityStoreService<IHierarchyServiceLookup, HierarchyServiceLookup>();
+    setup.RegisterEntityStoreService<IAlarmCacheService, AlarmCacheService>();
   }
 
   /// <summary>
